@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="_Default" %>
 <!DOCTYPE html>
 <html>
-<head><title>Фотоальбом</title></head>
+<head><meta charset="utf-8" /><title>Фотоальбом</title></head>
 <body>
 <form id="MyForm" runat="server" enctype="multipart/form-data">
     <asp:FileUpload ID="FileUpload1" runat="server" />

@@ -33,7 +33,7 @@ public partial class _Default : System.Web.UI.Page
 
         if (!IsPostBack)
         {
-            ClientScript.RegisterClientScriptBlock(this.GetType(), "ff", "<script>window.attachEvent('onload', function() {var width; var height; if(self.screen) {width = screen.width; height=screen.height;} else {width = 800; height=600;} MyForm.TextBox1.value=width; MyForm.TextBox2.value=height;})</script>");
+            ClientScript.RegisterClientScriptBlock(this.GetType(), "ff", "<script>window.onload = function() {var width; var height; if(self.screen) {width = screen.width; height=screen.height;} else {width = 800; height=600;} MyForm.TextBox1.value=width; MyForm.TextBox2.value=height;}</script>");
             if (iBeginCheckedCoocies() != 0)
             {
                 TextBox3.Text = "4";
@@ -142,6 +142,12 @@ public partial class _Default : System.Web.UI.Page
 
 
         string sp = FileUpload1.PostedFile.FileName;
+        if (sp.LastIndexOf("\\") < 0)
+        {
+            //браузер прислал только имя файла, без папки: показываем сам загруженный файл
+            sp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName + "\\" + Path.GetFileName(sp);
+            FileUpload1.SaveAs(sp);
+        }
         string spath = sp.Substring(0, sp.LastIndexOf("\\"));
         string spath2 = string.Empty;
 
@@ -158,6 +164,10 @@ public partial class _Default : System.Web.UI.Page
         {
             sText = TextBox3.Text.Trim();
             iKoll = Int32.Parse(sText);
+            if (iKoll < 1)
+            {
+                throw new FormatException("Столбцов должно быть не меньше одного");
+            }
 
             vCreateCookies();
         }
@@ -223,12 +233,16 @@ public partial class _Default : System.Web.UI.Page
 
                 HtmlAnchor ancho = new HtmlAnchor();
                 ancho.HRef = "File\\" + fi.Name;
-                ancho.Target = "_blanc";
+                ancho.Target = "_blank";
                 ancho.Controls.Add(img);
                 tc.Controls.Add(ancho);
             }
 
             this.Controls.Add(table1);
+            if (sp != FileUpload1.PostedFile.FileName)
+            {
+                Directory.Delete(spath, true);
+            }
         }
 
     }
