@@ -34,19 +34,19 @@ public partial class _Default : System.Web.UI.Page
         if (!IsPostBack)
         {
             ClientScript.RegisterClientScriptBlock(this.GetType(), "ff", "<script>window.onload = function() {var width; var height; if(self.screen) {width = screen.width; height=screen.height;} else {width = 800; height=600;} MyForm.TextBox1.value=width; MyForm.TextBox2.value=height;}</script>");
-            if (iBeginCheckedCoocies() != 0)
+            if (iBeginCheckedCookies() != 0)
             {
                 TextBox3.Text = "4";
             }
         }
 
     }
-    private ArrayList GetAllImage(string sPatch)
+    private ArrayList GetAllImage(string sPath)
     {
         string[] filter = new string[] { "*.bmp", "*.gif", "*.jpg", "*.jpeg", "*.png", "*.wmf", "*.emf", "*.ico", "*.avi", "*.wav" , "*.mp3", "*.mid" };
 
         ArrayList list = new ArrayList();
-        DirectoryInfo dir = new DirectoryInfo(sPatch);
+        DirectoryInfo dir = new DirectoryInfo(sPath);
         foreach (string f in filter)
         {
             FileInfo[] list2 = dir.GetFiles(f);
@@ -63,11 +63,11 @@ public partial class _Default : System.Web.UI.Page
         int iTimeOut = 100000; //Время кук в минутах
 
 
-        FormsAuthenticationTicket tiket1 = new FormsAuthenticationTicket(1, TextBox1.Text.Trim(), DateTime.Now, DateTime.Now.AddMinutes(iTimeOut), true, TextBox3.Text.Trim());
+        FormsAuthenticationTicket ticket = new FormsAuthenticationTicket(1, TextBox1.Text.Trim(), DateTime.Now, DateTime.Now.AddMinutes(iTimeOut), true, TextBox3.Text.Trim());
 
 
         //шифруем тикет
-        HttpCookie cookie = new HttpCookie("photo", FormsAuthentication.Encrypt(tiket1));
+        HttpCookie cookie = new HttpCookie("photo", FormsAuthentication.Encrypt(ticket));
         //время истечения жизни тикета
         cookie.Expires = DateTime.Now.AddMinutes(iTimeOut);
         Response.Cookies.Add(cookie);
@@ -83,7 +83,7 @@ public partial class _Default : System.Web.UI.Page
           
         }
     }
-    private int iBeginCheckedCoocies()
+    private int iBeginCheckedCookies()
     {
         bool fBegin = true;
         HttpCookie cookie = null;
@@ -231,11 +231,11 @@ public partial class _Default : System.Web.UI.Page
                 img.BorderWidth = 1;
                 img.BorderStyle = BorderStyle.Solid;
 
-                HtmlAnchor ancho = new HtmlAnchor();
-                ancho.HRef = "File\\" + fi.Name;
-                ancho.Target = "_blank";
-                ancho.Controls.Add(img);
-                tc.Controls.Add(ancho);
+                HtmlAnchor anchor = new HtmlAnchor();
+                anchor.HRef = "File\\" + fi.Name;
+                anchor.Target = "_blank";
+                anchor.Controls.Add(img);
+                tc.Controls.Add(anchor);
             }
 
             this.Controls.Add(table1);
