@@ -114,7 +114,7 @@ public partial class _Default : System.Web.UI.Page
                     //Получаем информацию
                     string userData = ticket.UserData;
 
-                    if (userData != string.Empty && userData != "")
+                    if (userData != string.Empty)
                     {
                         TextBox3.Text = userData;
 
@@ -159,11 +159,9 @@ public partial class _Default : System.Web.UI.Page
         TableRow tr = new TableRow();
 
         int iKoll = 4;
-        string sText;
         try
         {
-            sText = TextBox3.Text.Trim();
-            iKoll = Int32.Parse(sText);
+            iKoll = Int32.Parse(TextBox3.Text.Trim());
             if (iKoll < 1)
             {
                 throw new FormatException("Столбцов должно быть не меньше одного");
